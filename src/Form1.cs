@@ -180,8 +180,8 @@ namespace ActualizadorCatalogoQuabetor
                     string fechaActual = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") ?? "";
                     lblFecha.Text = "Última actualización: " + fechaActual;
 
-                    // Guarda el valor en la propiedad ultimaActualizacion
-                    Properties.Settings.Default.ultimaactu = "Última actualización: " + fechaActual;
+                    // Guarda la fecha en la propiedad ultimaactu
+                    Properties.Settings.Default.ultimaactu = fechaActual;
                     Properties.Settings.Default.Save();
 
                     // Actualizar fecha
@@ -227,7 +227,7 @@ namespace ActualizadorCatalogoQuabetor
         {
             try
             {
-                string rutaFtp = "ftp://ftp.catalogo.example/ActualizadorQuabetor/ultimopaquete.csv";
+                string rutaFtp = Properties.Settings.Default.rutaftp + "ultimopaquete.csv";
                 string rutaArchivoLocal = Path.Combine(Path.GetTempPath(), "ultimopaquete.csv");
 
                 FtpWebRequest request = (FtpWebRequest)WebRequest.Create(rutaFtp);
@@ -279,7 +279,7 @@ namespace ActualizadorCatalogoQuabetor
             for (int i = paqueteInicio; i <= paqueteFin; i++)
             {
                 string archivo = $"{i}.csv";
-                string rutaRemota = $"ftp://ftp.catalogo.example/ActualizadorQuabetor/{archivo}";
+                string rutaRemota = Properties.Settings.Default.rutaftp + archivo;
                 string rutaLocal = Path.Combine(carpetaDescarga, archivo);
 
                 try

@@ -72,5 +72,14 @@ namespace ActualizadorCatalogoQuabetor.Properties {
                 this["ultimaactu"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("ftp://ftp.catalogo.example/ActualizadorQuabetor/")]
+        public string rutaftp {
+            get {
+                return ((string)(this["rutaftp"]));
+            }
+        }
     }
 }
