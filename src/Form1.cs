@@ -166,11 +166,17 @@ namespace ActualizadorCatalogoQuabetor
                     ObtenerUltimoPaqueteBD(conexion);
                     
                     // Obtener el último paquete del servidor FTP
-                    ConectarAlFTP();
+                    if (!ConectarAlFTP())
+                    {
+                        return;
+                    }
 
                     if (Properties.Settings.Default.ultimopaqueteFtp > Properties.Settings.Default.ultimopaqueteBd)
                     {
-                        DescargarYActualizarPaquetes();
+                        if (!DescargarYActualizarPaquetes())
+                        {
+                            return;
+                        }
                     }
                     else
                     {
@@ -223,8 +229,9 @@ namespace ActualizadorCatalogoQuabetor
         }
 
 
-        private void ConectarAlFTP()
+        private bool ConectarAlFTP()
         {
+            bool numeroLeido = false;
             try
             {
                 string rutaFtp = Properties.Settings.Default.rutaftp + "ultimopaquete.csv";
@@ -250,6 +257,7 @@ namespace ActualizadorCatalogoQuabetor
                     Properties.Settings.Default.Save();
 
                     AgregarMensajeLog($"Nro de Actualizacion en servidor: {Properties.Settings.Default.ultimopaqueteFtp}");
+                    numeroLeido = true;
                     
                 }
                 else
@@ -263,9 +271,10 @@ namespace ActualizadorCatalogoQuabetor
             {
                 txtBoxLog.AppendText($"Error al conectar con servidor: {ex.Message}\r\n Cierr el programa y Vuelva a intentar mas tarde o avise al admin. \r\n");
             }
+            return numeroLeido;
         }
 
-        private void DescargarYActualizarPaquetes()
+        private bool DescargarYActualizarPaquetes()
         {         
             // Calcular el rango de paquetes faltantes
             int paqueteInicio = Properties.Settings.Default.ultimopaqueteBd + 1;
@@ -327,11 +336,11 @@ namespace ActualizadorCatalogoQuabetor
                         }
                     }
 
-                    break; // Salir del ciclo para no seguir procesando
+                    return false; // Salir del ciclo para no seguir procesando
                 }
             
             }
-
+            return true;
         }
 
         private bool ActualizarBaseDatosConArchivo(string rutaArchivo)

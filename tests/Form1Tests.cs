@@ -134,6 +134,28 @@ namespace ActualizadorCatalogoQuabetor.Tests
             Assert.Equal("", Leer("SELECT IdProducto FROM productos"));
         }
 
+        [Theory]
+        [InlineData(null)]
+        [InlineData("dos")]
+        public void Actualizar_SinNumeroDelServidor_NoUsaElGuardadoNiRegistraLaFecha(string ultimoPaquete)
+        {
+            Publicar(1, "1;C1;L01;Filtros;Filtro;Filtro;FILTRO;1.00;C1");
+            string rutaUltimo = Path.Combine(servidor.Carpeta, "ultimopaquete.csv");
+            File.Delete(rutaUltimo);
+            if (ultimoPaquete != null)
+            {
+                File.WriteAllText(rutaUltimo, ultimoPaquete);
+            }
+            Settings.Default.ultimopaqueteFtp = 1; // Guardado en una actualización anterior
+
+            Form1 form = Abrir();
+            Actualizar(form);
+
+            Assert.Equal("", Leer("SELECT IdProducto FROM productos"));
+            Assert.Equal("", Leer("SELECT UltimaFechaActu FROM FechaActualizacionDatos"));
+            Assert.DoesNotContain("TERMINADA actualizacion", Log(form));
+        }
+
         [Fact]
         public void Actualizar_LineasInvalidas_SeOmitenYElRestoSeImporta()
         {
