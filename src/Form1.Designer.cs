@@ -46,7 +46,7 @@ namespace ActualizadorCatalogoQuabetor
             btnActualizar.TabIndex = 0;
             btnActualizar.Text = "Actualizar Ahora";
             btnActualizar.UseVisualStyleBackColor = true;
-            btnActualizar.Click += button1_Click;
+            btnActualizar.Click += btnActualizar_Click;
             // 
             // lblFecha
             // 

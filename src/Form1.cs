@@ -17,7 +17,7 @@ namespace ActualizadorCatalogoQuabetor
         }
 
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnActualizar_Click(object sender, EventArgs e)
         {
             if (Settings.Default.rutabdok)
             {
