@@ -181,9 +181,9 @@ namespace ActualizadorCatalogoQuabetor
                     else
                     {
                         AgregarMensajeLog("CATALOGO ACTUALIZADO OK. NO HAY CAMBIOS");
-                        AgregarMensajeLog((" "));
+                        AgregarMensajeLog(" ");
                     }
-                    string fechaActual = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") ?? "";
+                    string fechaActual = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
                     lblFecha.Text = "Última actualización: " + fechaActual;
 
                     // Guarda la fecha en la propiedad ultimaactu
@@ -196,7 +196,7 @@ namespace ActualizadorCatalogoQuabetor
                     cmdActualizarFecha.Parameters.AddWithValue("@fecha", fechaActual);
                     cmdActualizarFecha.ExecuteNonQuery();
                     AgregarMensajeLog("TERMINADA actualizacion");
-                    AgregarMensajeLog((" "));
+                    AgregarMensajeLog(" ");
                     conexion.Close();
                 }
             }
@@ -262,7 +262,7 @@ namespace ActualizadorCatalogoQuabetor
                 }
                 else
                 {
-                    AgregarMensajeLog($"ERROR. No se pudo leer el numero de la última actualizacion desde servidor.");
+                    AgregarMensajeLog("ERROR. No se pudo leer el numero de la última actualizacion desde servidor.");
                 }
 
                 File.Delete(rutaArchivoLocal); // Eliminar archivo temporal
